@@ -246,7 +246,7 @@ namespace MELDADEX.Reports.Core
         {
             get
             {
-                const string AggregateRegEx = @"(SUM|AVG|MIN|MAX|COUNT)";
+                const string AggregateRegEx = @"\b(SUM|AVG|MIN|MAX|COUNT)\b";
                 // Unlike the check in ReportDefinition, COUNT counts here and no opening
                 // parenthesis is required. A null formula gives false.
                 return this.Formula != null && Regex.IsMatch(this.Formula, AggregateRegEx, RegexOptions.Multiline | RegexOptions.IgnoreCase);

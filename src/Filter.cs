@@ -6,7 +6,7 @@ namespace MELDADEX.Reports.Core
     /// One filter condition on a field: operator, low and high limits, negation and an AND/OR
     /// connector.
     /// </summary>
-    public class Filter : A
+    public class Filter : ISection
     {
         /// <summary>
         /// Field against which to filter

@@ -158,10 +158,10 @@ namespace MELDADEX.Reports.Core
 			{
 				return;
 			}
-			// Names with no matching property go to IComplexProperty when implemented, otherwise
+			// Names with no matching property go to ISection when implemented, otherwise
 			// they are ignored.
 			if (property == (PropertyInfo)null) {
-				IComplexProperty complexObject = obj as IComplexProperty;
+				ISection complexObject = obj as ISection;
 				if (complexObject != null) {
 					complexObject.ResolveProperty(propName, propVal);
 				}

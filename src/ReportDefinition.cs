@@ -175,6 +175,7 @@ namespace MELDADEX.Reports.Core
             if (string.IsNullOrEmpty(field))
             {
                 fieldValue = null;
+                return;
             }
 
 
