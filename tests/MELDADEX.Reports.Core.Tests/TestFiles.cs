@@ -1,14 +1,30 @@
+using System;
 using System.IO;
+using Microsoft.Data.Sqlite;
 
 namespace MELDADEX.Reports.Core.Tests
 {
     internal static class TestFiles
     {
         /// <summary>
-        /// ReportDefinition.ConnectionString is static, so every test that builds a definition
+        /// A store database made once from stubs/SqlClient/store.sql. ReportDefinition.ConnectionString
+        /// and the selectors' loaded tables are static, so every test that builds a definition
         /// hands it this same one.
         /// </summary>
-        public const string ConnectionString = "Data Source=reports-tests.db";
+        public static readonly string ConnectionString = MakeStore();
+
+        private static string MakeStore()
+        {
+            string connectionString = "Data Source=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+            using (SqliteConnection connection = new SqliteConnection(connectionString))
+            {
+                connection.Open();
+                SqliteCommand command = connection.CreateCommand();
+                command.CommandText = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "store.sql"));
+                command.ExecuteNonQuery();
+            }
+            return connectionString;
+        }
 
         /// <summary>
         /// A report with one section of each kind, and columns for a CASE formula, a SUM, a
