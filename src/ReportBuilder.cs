@@ -116,10 +116,12 @@ namespace MELDADEX.Reports.Core
 					{
 					}
 				}
-				else if (Regex.IsMatch(originalLine, string.Format("\\s*End\\s+{0}", (object)ReportBuilder.GetObjectSectionName<T>(obj)))) {
+				else if (Regex.IsMatch(originalLine, string.Format("\\s*End\\s+{0}", (object)ReportBuilder.GetObjectSectionName<T>(obj)), RegexOptions.IgnoreCase)) {
 					// The End line writes the last property, which may span several lines.
-					SetPropertyValue((object)obj, propName, line);
+					if (!flag1)
+						SetPropertyValue((object)obj, propName, line);
 					flag1 = true;
+					break;
 				}
 				else if (!string.IsNullOrEmpty(propName))
 				{
@@ -128,7 +130,7 @@ namespace MELDADEX.Reports.Core
 					flag1 = false;
 				}
 				flag2 = !loopEnumerator.MoveNext();
-			} while (!Regex.IsMatch(Convert.ToString(loopEnumerator.Current), string.Format("End\\s+{0}", (object)ReportBuilder.GetObjectSectionName<T>(obj)), RegexOptions.IgnoreCase) | flag2);
+			} while (!flag2);
 
 			return obj;
 		}
@@ -268,7 +270,7 @@ namespace MELDADEX.Reports.Core
 					sb.AppendLine();
 				}
 				// Runs even with no filters, inserting just a blank line.
-				contents = contents.Insert(startPos, sb.ToString());
+				contents = contents.Insert(startPos, sb.ToString().Replace(Environment.NewLine, "\r\n"));
 			}
 
 			//Removing existing report current state from the Program Output Report
@@ -321,13 +323,14 @@ namespace MELDADEX.Reports.Core
 					if (sb.Length > 0)
 					{
 						sb.AppendLine();
-						contents = contents.Insert(endLabel.Index, sb.ToString());
+						contents = contents.Insert(endLabel.Index, sb.ToString().Replace(Environment.NewLine, "\r\n"));
 					}
 				}
 			}
 			// Overwrites reportFile entirely.
 			using (StreamWriter sw = new StreamWriter(reportFile))
 			{
+				sw.NewLine = "\r\n";
 				sw.WriteLine(contents);
 				sw.Flush();
 				sw.Close();

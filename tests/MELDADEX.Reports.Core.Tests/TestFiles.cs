@@ -1,6 +1,11 @@
 using System;
 using System.IO;
 using Microsoft.Data.Sqlite;
+using Xunit;
+
+// ReportBuilder keeps the last file it loaded for MemorizeReport, and ReportDefinition its
+// connection string, in statics: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace MELDADEX.Reports.Core.Tests
 {
