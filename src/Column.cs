@@ -370,7 +370,8 @@ namespace MELDADEX.Reports.Core
         /// <summary>
         /// Joins the tokens from the first one starting with a quote through the first one ending
         /// with a quote, separated by single spaces, and strips every quote: "'Not", "Paid'" gives
-        /// "Not Paid". resultValue is empty, never null, when no quoted value is found.
+        /// "Not Paid". An unquoted result right after THEN or ELSE, such as 10 or Sales.Code, is
+        /// taken as it is. resultValue is empty, never null, when no result is found.
         /// </summary>
         private static int ExtractStringValue(string[] formFlatten, int currentIdx, out string resultValue)
         {
@@ -384,6 +385,11 @@ namespace MELDADEX.Reports.Core
                 {
                     evt += formFlatten[currentIdx];
                     freeLockIdx = currentIdx;
+                }
+                else if (string.IsNullOrEmpty(evt) && currentIdx > 0 && Regex.IsMatch(formFlatten[currentIdx - 1], "^(then|else)$", RegexOptions.IgnoreCase))
+                {
+                    foundEndInQuotes = true;
+                    resultValue = formFlatten[currentIdx];
                 }
                 if (!string.IsNullOrEmpty(evt))
                 {

@@ -171,7 +171,7 @@ namespace MELDADEX.Reports.Core
                 }
                 else if (!string.IsNullOrEmpty(match1.Groups["tableAliasName"].Value)
                          && !Regex.IsMatch(match1.Groups["tableAliasName"].Value,
-                                           @"(?:left|right|inner|full|with)\s*(\((nolock|lock)\)|outer|join)?",
+                                           @"(?:left|right|inner|full|with|join)\s*(\((nolock|lock)\)|outer|join)?",
                                            RegexOptions.IgnoreCase))
                 {
                     // Without "as", the word after the table counts as an alias unless it is a

@@ -39,9 +39,9 @@ namespace MELDADEX.Reports.Core
                     string value = Convert.ToString(_StoreDictionary.Rows[0][m.Groups["storefield"].Value]);
                     if (String.IsNullOrEmpty(value))
                     {
-                        value = fieldName;
+                        value = m.Value;
                     }
-                    result = value;
+                    result = fieldName.Replace(m.Value, value);
                 }
                 else
                 {

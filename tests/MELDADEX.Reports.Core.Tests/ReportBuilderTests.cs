@@ -34,6 +34,9 @@ namespace MELDADEX.Reports.Core.Tests
                 "Begin TitleRow",
                 "   Text = \"< Store name >\"",
                 "End TitleRow",
+                "Begin TitleRow",
+                "   Text = \"Call <store phone> today\"",
+                "End TitleRow",
                 "Begin Column",
                 "   FieldName = \"Item.CustomText1\"",
                 "   Title = \"!CaptionItemCustomText1\"",
@@ -47,7 +50,7 @@ namespace MELDADEX.Reports.Core.Tests
                 "   Title = \"!CaptionItemCustomNumber2\"",
                 "End Column"), TestFiles.ConnectionString);
 
-            Assert.Equal("Harbour Hardware", Assert.Single(report.TitleRows).Text);
+            Assert.Equal(new[] { "Harbour Hardware", "Call 023 9200 1234 today" }, report.TitleRows.Select(t => t.Text));
             Assert.Equal(new[] { "Colour", "Pack Size", "CustomNumber2" }, report.Columns.Select(c => c.Title));
         }
 
