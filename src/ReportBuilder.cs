@@ -13,7 +13,6 @@ namespace MELDADEX.Reports.Core
 {
 	public class ReportBuilder
 	{
-		private DataTable tableColumns;
 		private static string contents;
 
 		/// <summary>
@@ -57,7 +56,7 @@ namespace MELDADEX.Reports.Core
 
 		private static Match GetObjectProperty(string line, string propName)
 		{
-			return Regex.Match(line, string.Format("\\s*(?<PropertyName>{0})\\s*=\\s*(.*\\r?\\n?)*", (object)propName), RegexOptions.IgnoreCase);
+			return Regex.Match(line, string.Format("\\s*(?<PropertyName>{0})\\s*=\\s*(.*\\r?\\n?)*", propName), RegexOptions.IgnoreCase);
 		}
 
 		private static string GetObjectSectionName<T>(T obj)
@@ -65,9 +64,8 @@ namespace MELDADEX.Reports.Core
 			// The End marker uses the Section attribute name when present, otherwise the type
 			// name.
 			Section[] customAttributes = (Section[])obj.GetType().GetCustomAttributes(typeof(Section), false);
-			string str = obj.GetType().Name;
 			if (customAttributes.Length == 0)
-				return str;
+				return obj.GetType().Name;
 			else
 				return customAttributes[0].Name;
 
@@ -82,14 +80,14 @@ namespace MELDADEX.Reports.Core
 		private static T PopulateObject<T>(IEnumerator loopEnumerator) where T : new()
 		{
 			T obj = new T();
-			bool flag1 = true;
-			bool flag2 = false;
+			bool valueSet = true;
+			bool endOfFile = false;
 			string propName = "";
-			string line = string.Empty;
+			string propValue = string.Empty;
 			// Builds an alternation of property names, using a Section attribute name where one is
 			// set; properties A and B give "A|B". Aggregate throws if T has no public instance
 			// properties.
-			string objectProperties = obj.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public).Select((PropertyInfo prop) => prop.GetCustomAttributes(typeof(Section), false).Length == 0 ? prop.Name : ((IEnumerable<Section>)((Section[])prop.GetCustomAttributes(typeof(Section), false))).First<Section>().Name).Aggregate((x, y) => x + "|" + y);
+			string objectProperties = obj.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public).Select(prop => prop.GetCustomAttributes(typeof(Section), false).Length == 0 ? prop.Name : ((Section[])prop.GetCustomAttributes(typeof(Section), false)).First().Name).Aggregate((x, y) => x + "|" + y);
 			do
 			{
 				string originalLine = Convert.ToString(loopEnumerator.Current);
@@ -99,38 +97,38 @@ namespace MELDADEX.Reports.Core
 				{
 					// A new property line closes any multi-line value, so the previous property is
 					// set again with all its collected lines.
-					if (!string.IsNullOrEmpty(propName) && !flag1)
+					if (!string.IsNullOrEmpty(propName) && !valueSet)
 					{
-						SetPropertyValue((object)obj, propName, line);
-						flag1 = true;
+						SetPropertyValue(obj, propName, propValue);
+						valueSet = true;
 					}
 					propName = objectProperty.Groups["PropertyName"].Value.Trim();
-					line = originalLine.Substring(originalLine.IndexOf('=') + 1).Trim();
+					propValue = originalLine.Substring(originalLine.IndexOf('=') + 1).Trim();
 					try
 					{
 						// Conversion errors are ignored here because the value may still be
 						// partial; it is set again once its continuation lines are collected.
-						SetPropertyValue((object)obj, propName, line);
+						SetPropertyValue(obj, propName, propValue);
 					}
 					catch (Exception)
 					{
 					}
 				}
-				else if (Regex.IsMatch(originalLine, string.Format("\\s*End\\s+{0}", (object)ReportBuilder.GetObjectSectionName<T>(obj)), RegexOptions.IgnoreCase)) {
+				else if (Regex.IsMatch(originalLine, string.Format("\\s*End\\s+{0}", GetObjectSectionName(obj)), RegexOptions.IgnoreCase)) {
 					// The End line writes the last property, which may span several lines.
-					if (!flag1)
-						SetPropertyValue((object)obj, propName, line);
-					flag1 = true;
+					if (!valueSet)
+						SetPropertyValue(obj, propName, propValue);
+					valueSet = true;
 					break;
 				}
 				else if (!string.IsNullOrEmpty(propName))
 				{
 					// Continuation lines are appended raw, including their leading '\n'.
-					line += Convert.ToString(loopEnumerator.Current);
-					flag1 = false;
+					propValue += Convert.ToString(loopEnumerator.Current);
+					valueSet = false;
 				}
-				flag2 = !loopEnumerator.MoveNext();
-			} while (!flag2);
+				endOfFile = !loopEnumerator.MoveNext();
+			} while (!endOfFile);
 
 			return obj;
 		}
@@ -150,7 +148,7 @@ namespace MELDADEX.Reports.Core
 			propVal = Regex.Replace(propVal, "<begin>(?<data>(?:.?\\r?\\n?)*)<end>", match => 
 				match.Groups["data"].Value, RegexOptions.IgnoreCase | RegexOptions.Multiline);
 			propVal = propVal.Trim().StartsWith("<begin>", StringComparison.OrdinalIgnoreCase) ? 
-				propVal.Substring("<being>".Length) : 
+				propVal.Substring("<begin>".Length) : 
 				propVal;
 			propVal = propVal.Trim().EndsWith("<end>", StringComparison.OrdinalIgnoreCase) ? 
 				propVal.Substring(0, propVal.IndexOf("<end>", StringComparison.OrdinalIgnoreCase)) : 
@@ -162,7 +160,7 @@ namespace MELDADEX.Reports.Core
 			}
 			// Names with no matching property go to ISection when implemented, otherwise
 			// they are ignored.
-			if (property == (PropertyInfo)null) {
+			if (property == null) {
 				ISection complexObject = obj as ISection;
 				if (complexObject != null) {
 					complexObject.ResolveProperty(propName, propVal);
@@ -174,8 +172,7 @@ namespace MELDADEX.Reports.Core
 				property.SetValue(obj, Enum.Parse(property.PropertyType, propVal, true));
 				return;
 			}
-			object obj2 = Convert.ChangeType((object)propVal.Trim(), property.PropertyType);
-			property.SetValue(obj, obj2);
+			property.SetValue(obj, Convert.ChangeType(propVal.Trim(), property.PropertyType));
 		}
 
 		/// <summary>
@@ -259,12 +256,12 @@ namespace MELDADEX.Reports.Core
 				foreach (Filter item in reportFilters)
 				{
 					sb.Append("Begin Filter");
-					sb.AppendFormat(Environment.NewLine + "\tFieldName=\"{0}\"", (object)item.FieldName);
-					sb.AppendFormat(Environment.NewLine + "\tFilterOp={0}", (object)item.FilterOperator.ToString());
-					sb.AppendFormat(Environment.NewLine + "\tFilterLoLim=\"{0}\"", (object)item.FilterLoLimit);
-					sb.AppendFormat(Environment.NewLine + "\tFilterHiLim=\"{0}\"", (object)item.FilterHiLimit);
-					sb.AppendFormat(Environment.NewLine + "\tFilterConnector={0}", (object)item.FilterConnector);
-					sb.AppendFormat(Environment.NewLine + "\tFilterNegated={0}", (object)item.FilterNegated.ToString());
+					sb.AppendFormat(Environment.NewLine + "\tFieldName=\"{0}\"", item.FieldName);
+					sb.AppendFormat(Environment.NewLine + "\tFilterOp={0}", item.FilterOperator.ToString());
+					sb.AppendFormat(Environment.NewLine + "\tFilterLoLim=\"{0}\"", item.FilterLoLimit);
+					sb.AppendFormat(Environment.NewLine + "\tFilterHiLim=\"{0}\"", item.FilterHiLimit);
+					sb.AppendFormat(Environment.NewLine + "\tFilterConnector={0}", item.FilterConnector);
+					sb.AppendFormat(Environment.NewLine + "\tFilterNegated={0}", item.FilterNegated.ToString());
 					sb.AppendLine();
 					sb.AppendLine("End Filter");
 					sb.AppendLine();
@@ -311,14 +308,14 @@ namespace MELDADEX.Reports.Core
 					if (groupedColumns != null && groupedColumns.Count() > 0)
 					{
 						sb.AppendLine();
-						sb.AppendFormat(Environment.NewLine + "\tGroupByColumns=\"{0}\"", (object)string.Join(",", groupedColumns));
+						sb.AppendFormat(Environment.NewLine + "\tGroupByColumns=\"{0}\"", string.Join(",", groupedColumns));
 					}
 					if (sortedColumns != null && sortedColumns.Count() > 0)
 					{
 						sb.AppendLine();
 						// {"Name","ASC"} and {"Qty","DESC"} give "Name ASC,Qty DESC".
 						string strSortOrder = string.Join(",", sortedColumns.Select(x => x.Key + " " + x.Value).ToArray());
-						sb.AppendFormat(Environment.NewLine + "\tSortOrder=\"{0}\"", (object)string.Join(",", strSortOrder));
+						sb.AppendFormat(Environment.NewLine + "\tSortOrder=\"{0}\"", string.Join(",", strSortOrder));
 					}
 					if (sb.Length > 0)
 					{
