@@ -198,30 +198,30 @@ namespace MELDADEX.Reports.Core
                 // Reached only when Title is null or empty. "srcPayment.PaymentDate" gives
                 // "PaymentDate", "[##tmp].[Amount]" gives "Amount", and a bare "Amount" leaves the
                 // field group empty, so the table group "Amount" is used.
-                Match formulaMatcher = Regex.Match(this.FieldName, @"^\[?(?<tableName>#?#?\w*)\s*\]?.?\[?(?<fieldName>\w*)\s*\]?");
-                this.FieldNameAlias = !formulaMatcher.Success
+                Match fieldNameMatch = Regex.Match(this.FieldName, @"^\[?(?<tableName>#?#?\w*)\s*\]?.?\[?(?<fieldName>\w*)\s*\]?");
+                this.FieldNameAlias = !fieldNameMatch.Success
                     ? this.FieldName.IndexOf('.') > 0 ? this.FieldName.Substring(this.FieldName.IndexOf('.') + 1) : this.FieldName
-                    : !string.IsNullOrEmpty(formulaMatcher.Groups["fieldName"].Value)
-                        ? formulaMatcher.Groups["fieldName"].Value
-                        : formulaMatcher.Groups["tableName"].Value;
+                    : !string.IsNullOrEmpty(fieldNameMatch.Groups["fieldName"].Value)
+                        ? fieldNameMatch.Groups["fieldName"].Value
+                        : fieldNameMatch.Groups["tableName"].Value;
             }
             // Aliases are compared case-sensitively. Suffixes count up from the base alias, not
             // from the previous try: if "Amount" and "Amount1" are taken, the result is "Amount2".
             // The array must hold aliases already emitted, and this alias is not added to it.
             if (fieldNamesUsed != null && fieldNamesUsed.Length > 0)
             {
-                int sOffset = 1;
+                int suffix = 1;
                 var nameToCheck = this.FieldNameAlias;
-                bool fnExists;
+                bool nameExists;
                 do
                 {
-                    fnExists = fieldNamesUsed.Any(fn => fn.Equals(nameToCheck));
-                    if (fnExists)
+                    nameExists = fieldNamesUsed.Any(fn => fn.Equals(nameToCheck));
+                    if (nameExists)
                     {
-                        nameToCheck = $"{this.FieldNameAlias}{sOffset}";
-                        sOffset++;
+                        nameToCheck = $"{this.FieldNameAlias}{suffix}";
+                        suffix++;
                     }
-                } while (fnExists);
+                } while (nameExists);
                 this.FieldNameAlias = nameToCheck;
             }
 
@@ -281,11 +281,11 @@ namespace MELDADEX.Reports.Core
             }
             // Anchored at the start, so only formulas that begin with CASE are parsed.
             var ruleRegex = new Regex(@"^case\s+(?:when)?(?<fieldName>.*?)(?:when|then)", RegexOptions.IgnoreCase);
-            Match fieldMatchCase = ruleRegex.Match(this.Formula);
+            Match caseMatch = ruleRegex.Match(this.Formula);
             string fieldName = null;
-            if (fieldMatchCase.Success)
+            if (caseMatch.Success)
             {
-                fieldName = fieldMatchCase.Groups["fieldName"].Value;
+                fieldName = caseMatch.Groups["fieldName"].Value;
                 // In a searched CASE the capture is "Status = 1"; cutting at the first = or <>
                 // leaves "Status". A parenthesised expression is kept whole.
                 if (!fieldName.Trim().StartsWith("("))
@@ -309,43 +309,43 @@ namespace MELDADEX.Reports.Core
             string conditionValue, resultValue, prev = string.Empty;
             dict = new SortedDictionary<string, string>();
 
-            var leadingSpecsMatcher = new Regex(@"(?<numValue>\d+)");
-            bool foundLeadingSpecs = true;
+            var numberMatcher = new Regex(@"(?<numValue>\d+)");
+            bool foundNumber = true;
 
 
             // Splits on spaces only: tabs and line breaks stay inside tokens, and multi-word
             // labels are rejoined by ExtractStringValue.
-            var formFlatten = this.Formula.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
-            for (int i = 0; i < formFlatten.Length - 1; i++)
+            var formulaTokens = this.Formula.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < formulaTokens.Length - 1; i++)
             {
-                conditionValue = formFlatten[i];
+                conditionValue = formulaTokens[i];
                 resultValue = null;
                 if (prev.Equals("when", StringComparison.OrdinalIgnoreCase))
                 {
                     // The key is the first run of digits in the token, so only numeric conditions
                     // are mapped.
-                    var leadingSpecsMatch = leadingSpecsMatcher.Match(conditionValue);
-                    if (leadingSpecsMatch.Success)
+                    var numberMatch = numberMatcher.Match(conditionValue);
+                    if (numberMatch.Success)
                     {
-                        foundLeadingSpecs = true;
+                        foundNumber = true;
                         // The returned index is the token after the closing quote, so prev becomes
                         // that token, normally WHEN or ELSE, before the loop steps past it. A
                         // repeated condition value makes Add throw, and the exception leaves the
                         // Formula setter.
-                        i = ExtractStringValue(formFlatten, i, out resultValue);
+                        i = ExtractStringValue(formulaTokens, i, out resultValue);
                         if (resultValue != null)
                         {
-                            dict.Add(leadingSpecsMatch.Value, resultValue);
+                            dict.Add(numberMatch.Value, resultValue);
                         }
                     }
                     else
                     {
-                        foundLeadingSpecs = false;
+                        foundNumber = false;
                     }
                 }
                 else if (prev.Equals("else", StringComparison.OrdinalIgnoreCase))
                 {
-                    i = ExtractStringValue(formFlatten, i, out resultValue);
+                    i = ExtractStringValue(formulaTokens, i, out resultValue);
                     if (!string.IsNullOrEmpty(resultValue) && dict.Count > 0)
                     {
                         // The ELSE label is keyed by the conditions already collected, e.g. "NOT
@@ -357,9 +357,9 @@ namespace MELDADEX.Reports.Core
                 // After a WHEN token with no digits, prev stays "when", so the following tokens
                 // are tried until one carries a number; this is how "WHEN Status = 1" reaches the
                 // 1.
-                if (foundLeadingSpecs)
+                if (foundNumber)
                 {
-                    prev = formFlatten[i];
+                    prev = formulaTokens[i];
                 }
             }
 
@@ -373,47 +373,47 @@ namespace MELDADEX.Reports.Core
         /// "Not Paid". An unquoted result right after THEN or ELSE, such as 10 or Sales.Code, is
         /// taken as it is. resultValue is empty, never null, when no result is found.
         /// </summary>
-        private static int ExtractStringValue(string[] formFlatten, int currentIdx, out string resultValue)
+        private static int ExtractStringValue(string[] formulaTokens, int currentIdx, out string resultValue)
         {
-            var evt = string.Empty;
-            int freeLockIdx = 0;
-            bool foundEndInQuotes = false;
+            var quotedText = string.Empty;
+            int openQuoteIdx = 0;
+            bool foundResult = false;
             resultValue = string.Empty;
-            while (formFlatten.Length > currentIdx && !foundEndInQuotes)
+            while (formulaTokens.Length > currentIdx && !foundResult)
             {
-                if (formFlatten[currentIdx].StartsWith("'"))
+                if (formulaTokens[currentIdx].StartsWith("'"))
                 {
-                    evt += formFlatten[currentIdx];
-                    freeLockIdx = currentIdx;
+                    quotedText += formulaTokens[currentIdx];
+                    openQuoteIdx = currentIdx;
                 }
-                else if (string.IsNullOrEmpty(evt) && currentIdx > 0 && Regex.IsMatch(formFlatten[currentIdx - 1], "^(then|else)$", RegexOptions.IgnoreCase))
+                else if (string.IsNullOrEmpty(quotedText) && currentIdx > 0 && Regex.IsMatch(formulaTokens[currentIdx - 1], "^(then|else)$", RegexOptions.IgnoreCase))
                 {
-                    foundEndInQuotes = true;
-                    resultValue = formFlatten[currentIdx];
+                    foundResult = true;
+                    resultValue = formulaTokens[currentIdx];
                 }
-                if (!string.IsNullOrEmpty(evt))
+                if (!string.IsNullOrEmpty(quotedText))
                 {
-                    if (formFlatten[currentIdx].EndsWith("'"))
+                    if (formulaTokens[currentIdx].EndsWith("'"))
                     {
-                        if (freeLockIdx < currentIdx)
+                        if (openQuoteIdx < currentIdx)
                         {
-                            evt += $" {formFlatten[currentIdx]}";
+                            quotedText += $" {formulaTokens[currentIdx]}";
                         }
-                        foundEndInQuotes = true;
-                        resultValue = evt.Replace("'", "");
+                        foundResult = true;
+                        resultValue = quotedText.Replace("'", "");
                     }
-                    else if (freeLockIdx < currentIdx)
+                    else if (openQuoteIdx < currentIdx)
                     {
-                        evt += $" {formFlatten[currentIdx]}";
+                        quotedText += $" {formulaTokens[currentIdx]}";
                     }
                 }
                 currentIdx++;
             }
             // Without a closing quote the scan runs off the end; clamping to the last index lets
             // the caller read prev and end its loop without going past the array.
-            if (currentIdx >= formFlatten.Length)
+            if (currentIdx >= formulaTokens.Length)
             {
-                currentIdx = formFlatten.Length - 1;
+                currentIdx = formulaTokens.Length - 1;
             }
             return currentIdx;
         }
