@@ -12,7 +12,7 @@ namespace MELDADEX.Reports.Core
     /// </summary>
     public class CustomCaptionSelector
     {
-        private static DataTable myDataTable;
+        private static DataTable captionTable;
 
         public static string GetCustomFieldName(string fieldName)
         {
@@ -31,7 +31,7 @@ namespace MELDADEX.Reports.Core
 
                 // Loaded once and kept in a static for the life of the process; nothing here
                 // reloads it, so later caption edits are not seen.
-                if (myDataTable == null)
+                if (captionTable == null)
                 {
                     using (var connection = new SqlConnection(ReportDefinition.ConnectionString))
                     {
@@ -39,30 +39,30 @@ namespace MELDADEX.Reports.Core
                         var adapter = new SqlDataAdapter(new SqlCommand("Select ID,Style,Caption From CustomCaption", connection));
                         var ds = new DataSet();
                         adapter.Fill(ds);
-                        myDataTable = ds.Tables[0];
+                        captionTable = ds.Tables[0];
                     }
                 }
 
 
 
-                var value = myDataTable.AsEnumerable().FirstOrDefault(a =>
+                var captionRow = captionTable.AsEnumerable().FirstOrDefault(a =>
                 {
                     var style = a.Field<int>("Style");
                     var styleNumber = Convert.ToInt32(match.Groups["style"].Value);
 
-                    var idDefina = (Convert.ToString(match.Groups["CaptionType"].Value).ToLower() == "item" ? 15 :
-                    Convert.ToString(match.Groups["CaptionType"].Value).ToLower() == "supplier" ? 18 : 0);
+                    var typeOffset = (match.Groups["CaptionType"].Value.ToLower() == "item" ? 15 :
+                    match.Groups["CaptionType"].Value.ToLower() == "supplier" ? 18 : 0);
 
                     // Style number = n + type offset + field offset. Example:
                     // "!CaptionSupplierCustomNumber2" gives 2 + 18 + 5 = 25. Customer adds 0.
-                    return style == (styleNumber + idDefina + (match.Groups["TypeName"].Value.ToLower() == "customnumber" ? 5 :
+                    return style == (styleNumber + typeOffset + (match.Groups["TypeName"].Value.ToLower() == "customnumber" ? 5 :
                     match.Groups["TypeName"].Value.ToLower() == "customdate" ? 10 : 0));
 
                 });
                 var caption = string.Empty;
-                if (value != null)
+                if (captionRow != null)
                 {
-                    caption = Convert.ToString(value["Caption"]);
+                    caption = Convert.ToString(captionRow["Caption"]);
                 }
 
                 if (string.IsNullOrEmpty(caption))

@@ -8,11 +8,10 @@ namespace MELDADEX.Reports.Core
         {
             // Days back to the culture's first weekday. Example: Sunday with Monday first gives 0
             // - 1 = -1, wrapped to 6.
-            var _diff = (int)date.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek;
-            if (_diff < 0)
-                _diff += 7;
-            var output = date.AddDays(-1 * _diff);
-            return output.Date;
+            var diff = (int)date.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek;
+            if (diff < 0)
+                diff += 7;
+            return date.AddDays(-1 * diff).Date;
         }
     }
 }

@@ -70,17 +70,17 @@ namespace MELDADEX.Reports.Core
 
                         // With no match this gives 0. With several matches it takes the first row
                         // the server returns.
-                        int autoId = Convert.ToInt32(cmd.ExecuteScalar());
+                        int id = Convert.ToInt32(cmd.ExecuteScalar());
                         return new DrillDownData
                         {
-                            ID = autoId,
+                            ID = id,
                             TableName = match.Groups["tableName"].Value,
 
                         };
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
             return null;
@@ -180,17 +180,17 @@ namespace MELDADEX.Reports.Core
                 ID FROM {match.Groups["tableName"].Value} WHERE {match.Groups["fieldName"].Value}=@value", connection);
                         cmd.Parameters.AddWithValue("@value", value);
 
-                        var autoId = Convert.ToInt32(cmd.ExecuteScalar());
+                        var id = Convert.ToInt32(cmd.ExecuteScalar());
 
                         return new DrillDownData
                         {
-                            ID = autoId,
+                            ID = id,
                             TableName = match.Groups["tableName"].Value
                         };
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
             return null;

@@ -85,14 +85,12 @@ namespace MELDADEX.Reports.Core
         /// </summary>
         public void ResolveProperty(string PropertyName, string PropertyValue)
         {
-            string lowerCase = PropertyName.ToLower();
-            switch (lowerCase)
+            switch (PropertyName.ToLower())
             {
                 case "filterop":
                     // Enum.Parse ignores case and throws ArgumentException on an unknown name; a
                     // numeric string is accepted even if no operator has that value.
-                    var filterOperator = (FilterOperator)Enum.Parse(typeof(FilterOperator), PropertyValue, true);
-                    this.FilterOperator = filterOperator;
+                    this.FilterOperator = (FilterOperator)Enum.Parse(typeof(FilterOperator), PropertyValue, true);
                     break;
                 case "filterlolim":
                     this.FilterLoLimit = PropertyValue;

@@ -27,7 +27,7 @@ namespace MELDADEX.Reports.Core
             this.Columns = new ObservableCollection<Column>();
             this.Filters = new List<Filter>();
 
-            // Subscribe to the 'CollecitonChanged' event.
+            // Subscribe to the 'CollectionChanged' event.
             Columns.CollectionChanged += this.CollectionChanged;
             DateTimeFormat.SetUpDateTimes();
         }
@@ -49,9 +49,9 @@ namespace MELDADEX.Reports.Core
             {
                 return;
             }
-            foreach (var clNew in e.NewItems)
+            foreach (var newItem in e.NewItems)
             {
-                var column = clNew as Column;
+                var column = newItem as Column;
                 if (column == null)
                 {
                     continue;
@@ -67,10 +67,9 @@ namespace MELDADEX.Reports.Core
                 if (!HasGroupColumns.HasValue)
                 {
                     HasGroupColumns = true;
-                };
+                }
             }
         }
-        private DataTable _srcData;
 
         private ReportSummary _summary;
         public ReportSummary Summary

@@ -159,27 +159,27 @@ namespace MELDADEX.Reports.Core
                 return _PrimaryTable;
             // Example: "FROM Sales AS s" gives "s", "FROM [Sales] s JOIN ..." gives "s", and "FROM
             // Sales INNER JOIN ..." gives "Sales".
-            Match match1 =
+            Match tableMatch =
                 Regex.Match(TablesQueried, @"From\s*(?<tableName>\[?\w*\]?)\s*(?<aliasKey>as)?\s*(?<tableAliasName>\b\w*\b)",
                             RegexOptions.IgnoreCase);
-            if (match1.Success)
+            if (tableMatch.Success)
             {
 
-                if (!String.IsNullOrEmpty(match1.Groups["aliasKey"].Value))
+                if (!String.IsNullOrEmpty(tableMatch.Groups["aliasKey"].Value))
                 {
-                    _PrimaryTable = match1.Groups["tableAliasName"].Value;
+                    _PrimaryTable = tableMatch.Groups["tableAliasName"].Value;
                 }
-                else if (!string.IsNullOrEmpty(match1.Groups["tableAliasName"].Value)
-                         && !Regex.IsMatch(match1.Groups["tableAliasName"].Value,
+                else if (!string.IsNullOrEmpty(tableMatch.Groups["tableAliasName"].Value)
+                         && !Regex.IsMatch(tableMatch.Groups["tableAliasName"].Value,
                                            @"(?:left|right|inner|full|with|join)\s*(\((nolock|lock)\)|outer|join)?",
                                            RegexOptions.IgnoreCase))
                 {
                     // Without "as", the word after the table counts as an alias unless it is a
                     // join or "with" keyword, as in "FROM Sales WITH (NOLOCK)".
-                    _PrimaryTable = match1.Groups["tableAliasName"].Value;
+                    _PrimaryTable = tableMatch.Groups["tableAliasName"].Value;
                 }
                 else
-                    _PrimaryTable = match1.Groups["tableName"].Value;
+                    _PrimaryTable = tableMatch.Groups["tableName"].Value;
             }
             else
             {

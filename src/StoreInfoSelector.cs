@@ -9,7 +9,7 @@ namespace MELDADEX.Reports.Core
         /// Filled from the configuration table on the first placeholder, then reused for the life
         /// of the process.
         /// </summary>
-        private static System.Data.DataTable _StoreDictionary;
+        private static System.Data.DataTable _StoreInfoTable;
 
         public static string GetStoreFieldName(string fieldName)
         {
@@ -22,21 +22,21 @@ namespace MELDADEX.Reports.Core
                 System.Text.RegularExpressions.Match m = r.Match(fieldName);
                 if (m.Success)
                 {
-                    if (_StoreDictionary == null)
+                    if (_StoreInfoTable == null)
                     {
-                        using (var connectoin = new System.Data.SqlClient.SqlConnection(ReportDefinition.ConnectionString))
+                        using (var connection = new System.Data.SqlClient.SqlConnection(ReportDefinition.ConnectionString))
                         {
-                            connectoin.Open();
+                            connection.Open();
                             System.Data.SqlClient.SqlDataAdapter adapter = new System.Data.SqlClient.SqlDataAdapter(new System.Data.SqlClient.SqlCommand(@"select StoreName as Name,StoreAddress1+','+ StoreAddress2 as address,StoreCity as city,
-                            StoreZip as zip,StorePhone as phone,StoreFax as fax,StoreEmail as email from configuration", connectoin));
+                            StoreZip as zip,StorePhone as phone,StoreFax as fax,StoreEmail as email from configuration", connection));
                             System.Data.DataSet ds = new System.Data.DataSet();
                             adapter.Fill(ds);
-                            _StoreDictionary = ds.Tables[0];
+                            _StoreInfoTable = ds.Tables[0];
                         }
                     }
                     // Only the first configuration row is read. An empty or null value keeps the
                     // input text.
-                    string value = Convert.ToString(_StoreDictionary.Rows[0][m.Groups["storefield"].Value]);
+                    string value = Convert.ToString(_StoreInfoTable.Rows[0][m.Groups["storefield"].Value]);
                     if (String.IsNullOrEmpty(value))
                     {
                         value = m.Value;
